@@ -77,6 +77,27 @@ namespace Fentetia.Tests
         }
 
         [Fact]
+        public void CustomProfileIsCreatedRenamedAndDeleted()
+        {
+            using (var gateway = Connect())
+            {
+                int changes = 0;
+                gateway.CustomProfilesChanged += (s, e) => changes++;
+
+                gateway.CreateCustomProfile(ProfileConstants.Custom1Profile, "Night");
+                Assert.Contains(gateway.GetProfiles(), p => p.Id == ProfileConstants.Custom1Profile && p.Name == "Night");
+                Assert.True(changes > 0);
+
+                gateway.SetCustomProfileName(ProfileConstants.Custom1Profile, "Late night");
+                Assert.Contains(gateway.GetProfiles(), p => p.Id == ProfileConstants.Custom1Profile && p.Name == "Late night");
+
+                changes = 0;
+                gateway.DeleteCustomProfile(ProfileConstants.Custom1Profile);
+                Assert.Equal(1, changes);
+            }
+        }
+
+        [Fact]
         public void VolumeLevelerIsSetAndEnabled()
         {
             using (var gateway = Connect())
@@ -124,6 +145,22 @@ namespace Fentetia.Tests
         }
 
         [Fact]
+        public void HeadphonesVirtualizerIsSetAndEnabled()
+        {
+            using (var gateway = Connect())
+            {
+                gateway.SpeakersSurroundVirtualizer = 1;
+                gateway.HeadphonesSurroundVirtualizer = 2.5f;
+                gateway.IsHeadphonesSurroundVirtualizerEnabled = true;
+                Assert.Equal(2.5f, gateway.HeadphonesSurroundVirtualizer);
+                Assert.Equal(1, gateway.SpeakersSurroundVirtualizer);
+                Assert.True(gateway.IsHeadphonesSurroundVirtualizerEnabled);
+                gateway.IsHeadphonesSurroundVirtualizerEnabled = false;
+                Assert.False(gateway.IsHeadphonesSurroundVirtualizerEnabled);
+            }
+        }
+
+        [Fact]
         public void DialogEnhancerIsSetAndEnabled()
         {
             using (var gateway = Connect())
@@ -152,6 +189,18 @@ namespace Fentetia.Tests
 
                 Assert.Equal(2, gateway.IntelligentEqualizer);
                 Assert.Equal(new[] { "state 2", "dirty True", "eq dirty True", "curve 20" }, raised.Skip(raised.Count - 4));
+            }
+        }
+
+        [Fact]
+        public void IntelligentEqualizerIsEnabledAndDisabled()
+        {
+            using (var gateway = Connect())
+            {
+                gateway.IsIntelligentEqualizerEnabled = true;
+                Assert.True(gateway.IsIntelligentEqualizerEnabled);
+                gateway.IsIntelligentEqualizerEnabled = false;
+                Assert.False(gateway.IsIntelligentEqualizerEnabled);
             }
         }
 
@@ -250,6 +299,26 @@ namespace Fentetia.Tests
                 caller.ActiveProfile = ProfileConstants.VoiceProfile;
 
                 Assert.Equal(new[] { ProfileConstants.VoiceProfile }, profiles);
+            }
+        }
+
+        [Fact]
+        public void DriverCallbackRaisesTheIntelligentEqualizerAndHeadphoneEvents()
+        {
+            using (var listener = Connect())
+            using (var caller = Connect())
+            {
+                var raised = new List<string>();
+                listener.IEQStateChanged += (s, e) => raised.Add("state " + e.Value);
+                listener.IntelligentEqualizerChanged += (s, e) => raised.Add("ieq " + e.Value);
+                listener.HeadphonesSurroundVirtualizerChanged += (s, e) => raised.Add("headphones " + e.Value);
+                listener.IsHeadphonesSurroundVirtualizerEnabledChanged += (s, e) => raised.Add("headphones on " + e.Value);
+
+                caller.IntelligentEqualizer = 3;
+                caller.HeadphonesSurroundVirtualizer = 1.5f;
+                caller.IsHeadphonesSurroundVirtualizerEnabled = true;
+
+                Assert.Equal(new[] { "state 3", "ieq 3", "headphones 1.5", "headphones on True" }, raised);
             }
         }
 

@@ -503,13 +503,17 @@ namespace Fentetia.Interop
         {
             get
             {
-                var patchValue = new DS1PatchValueUnion();
+                var patchValue = new DS1PatchValueUnion { m_technology = DS1APITechnology.DS1_T_HEADPHONEVIRTUALIZER };
                 this.asl.GetSimplePatchValue(ref patchValue);
-                return 0;                
+                return patchValue.m_values.m_headphoneVirtualizerSlider;
             }
             set
             {
-                var patchValue = new DS1PatchValueUnion();
+                var patchValue = new DS1PatchValueUnion
+                {
+                    m_technology = DS1APITechnology.DS1_T_HEADPHONEVIRTUALIZER,
+                    m_values = { m_headphoneVirtualizerSlider = value}
+                };
                 this.asl.SetSimplePatchValue(ref patchValue);
             }
         }
@@ -517,11 +521,15 @@ namespace Fentetia.Interop
         {
             get
             {
-                var result = 0;
-                return result > 0;
+                uint result;
+                asl.GetTechnologyControl(DS1APITechnology.DS1_T_HEADPHONEVIRTUALIZER, out result);
+                return result != 0;
             }
+            // Same local dirty-state notification as the volume leveler setter.
             set
             {
+                this.asl.SetTechnologyControl(DS1APITechnology.DS1_T_HEADPHONEVIRTUALIZER, (uint)(value ? 1 : 0));
+                this.RaiseShieldedEvent(this.profileDirtyStateChanged, new ProfileDirtyStateChangedEventArgs(value));
             }
         }
 
@@ -594,8 +602,11 @@ namespace Fentetia.Interop
                 asl.GetTechnologyControl(DS1APITechnology.DS1_T_INTELLIGENTEQUALIZER, out result);
                 return result != 0;
             }
+            // Same local dirty-state notification as the volume leveler setter.
             set
             {
+                this.asl.SetTechnologyControl(DS1APITechnology.DS1_T_INTELLIGENTEQUALIZER, (uint)(value ? 1 : 0));
+                this.RaiseShieldedEvent(this.profileDirtyStateChanged, new ProfileDirtyStateChangedEventArgs(value));
             }
         }
         public bool IsGraphicEqualizerEnabled
@@ -721,6 +732,8 @@ namespace Fentetia.Interop
 
         public void CreateCustomProfile(int profileId, string name)
         {
+            this.SetCustomProfileName(profileId, name);
+            this.RaiseShieldedEvent(customProfilesChanged);
         }
 
         public void DeleteCustomProfile(int profileId)
@@ -1071,13 +1084,18 @@ namespace Fentetia.Interop
                     case DS1APITechnology.DS1_T_SPEAKERVIRTUALIZER:
                         parent.RaiseShieldedEvent(parent.isSpeakersSurroundVirtualizerEnabledChanged, enableStateChangedEventArgs);
                         break;
+                    case DS1APITechnology.DS1_T_HEADPHONEVIRTUALIZER:
+                        parent.RaiseShieldedEvent(parent.isHeadphonesSurroundVirtualizerEnabledChanged, enableStateChangedEventArgs);
+                        break;
                     case DS1APITechnology.DS1_T_DIALOGENHANCER:
                         parent.RaiseShieldedEvent(parent.isDialogEnhancerEnabledChanged, enableStateChangedEventArgs);
                         break;
-                    // Raises three events and queries the driver for the current curve from inside
+                    // Raises five events and queries the driver for the current curve from inside
                     // its own callback.
                     case DS1APITechnology.DS1_T_INTELLIGENTEQUALIZER:
                         parent.RaiseShieldedEvent(parent.isIntelligentEqualizerEnabledChanged, IEQStateChangedEventArgs);
+                        parent.RaiseShieldedEvent(parent.iEQStateChanged, IEQStateChangedEventArgs);
+                        parent.RaiseShieldedEvent(parent.intelligentEqualizerChanged, new IntelligentEqualizerChangedEventArgs((int)onElseOff));
                         parent.RaiseShieldedEvent(parent.isGraphicEqualizerEnabledChanged, enableStateChangedEventArgs);
                         // Report the current EQ curve
                         eqCoeffs = parent.GetGraphicEqualizer();
@@ -1092,7 +1110,7 @@ namespace Fentetia.Interop
             }
             
             /// <summary>
-            /// Only the three listed technologies are forwarded; patch changes for any other
+            /// Only the four listed technologies are forwarded; patch changes for any other
             /// technology raise nothing.
             /// </summary>
             public void OnSimplePatchValueChange(ref DS1PatchValueUnion pPatchValue)
@@ -1106,6 +1124,9 @@ namespace Fentetia.Interop
                         break;
                     case DS1APITechnology.DS1_T_SPEAKERVIRTUALIZER:
                         parent.RaiseShieldedEvent(parent.speakersSurroundVirtualizerChanged, new SurroundVirtualizerChangedEventArgs(pPatchValue.m_values.m_speakerVirtualizerSlider));
+                        break;
+                    case DS1APITechnology.DS1_T_HEADPHONEVIRTUALIZER:
+                        parent.RaiseShieldedEvent(parent.headphonesSurroundVirtualizerChanged, new SurroundVirtualizerChangedEventArgs(pPatchValue.m_values.m_headphoneVirtualizerSlider));
                         break;
                     case DS1APITechnology.DS1_T_DIALOGENHANCER:
                         parent.RaiseShieldedEvent(parent.dialogEnhancerChanged, new DialogEnhancerChangedEventArgs(pPatchValue.m_values.m_enhancementSlider));

@@ -18,6 +18,7 @@ namespace DDPASLF3
         DS1_T_SPEAKERVIRTUALIZER,
         DS1_T_DIALOGENHANCER,
         DS1_T_INTELLIGENTEQUALIZER,
+        DS1_T_HEADPHONEVIRTUALIZER,
     }
 
     /// <summary>
@@ -32,6 +33,8 @@ namespace DDPASLF3
         public float m_speakerVirtualizerSlider;
         [FieldOffset(0)]
         public float m_enhancementSlider;
+        [FieldOffset(0)]
+        public float m_headphoneVirtualizerSlider;
     }
 
     /// <summary>
