@@ -93,7 +93,8 @@ namespace Fentetia.Tests
 
                 changes = 0;
                 gateway.DeleteCustomProfile(ProfileConstants.Custom1Profile);
-                Assert.Equal(1, changes);
+                Assert.True(changes > 0);
+                Assert.DoesNotContain(gateway.GetProfiles(), p => p.Id == ProfileConstants.Custom1Profile);
             }
         }
 

@@ -739,6 +739,7 @@ namespace Fentetia.Interop
         public void DeleteCustomProfile(int profileId)
         {
             this.asl.RevertActiveProfile();
+            this.SetCustomProfileName(profileId, null);
             this.RaiseShieldedEvent(customProfilesChanged);
         }
 
