@@ -38,6 +38,14 @@ namespace Fentetia.Tests
             }
 
             Assert.Equal(gains.Select(g => g.Value), smoother.ControlValues.Select(v => v.Value));
+
+            var alternating = new ObservableCollection<ObservableItem<double>>(Enumerable.Range(0, 20).Select(i => new ObservableItem<double>(i % 2 == 0 ? 6 : -6)));
+            var eqValuesInRange = Bands(0);
+            smoother = new GraphicEqLevelsSmoother(alternating, eqValuesInRange, () => 12);
+            Assert.Equal(alternating.Select(g => g.Value), smoother.ControlValues.Select(v => v.Value));
+
+            smoother.ControlValues[10].Value = 20;
+            Assert.Equal(7, eqValuesInRange[10].Value);
         }
 
         [Fact]

@@ -38,7 +38,7 @@ namespace Fentetia.DDP.Controls_Desktop.Helpers
                 Deltas.Add(0);
                 // The index is copied so that each handler keeps its own band.
                 var index = i;
-                ControlValues.Add(new ObservableItem<double>(i));
+                ControlValues.Add(new ObservableItem<double>(Gains[i].Value));
                 Gains[i].PropertyChanged += (s, e) =>
                 {
                     CalculateValue(index);
@@ -57,8 +57,8 @@ namespace Fentetia.DDP.Controls_Desktop.Helpers
                         double val = System.Math.Min( 100, EqValues[index].Value + Deltas[index] * (maxRangeGetter() * 2) / 48);
                         val = System.Math.Max(-100, val);
 
-                        // The EQ value follows the user's control value.
-                        EqValues[index].Value = ControlValues[index].Value;
+                        // The EQ value moves by the delta, scaled to the equalizer's range.
+                        EqValues[index].Value = val;
                         StartFixingDelta(index);
                     }
                 };    
