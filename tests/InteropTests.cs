@@ -91,10 +91,14 @@ namespace Fentetia.Tests
                 gateway.SetCustomProfileName(ProfileConstants.Custom1Profile, "Late night");
                 Assert.Contains(gateway.GetProfiles(), p => p.Id == ProfileConstants.Custom1Profile && p.Name == "Late night");
 
+                gateway.ActiveProfile = ProfileConstants.MusicProfile;
+                gateway.SetGraphicEqualizer(Curve(20, 1));
                 changes = 0;
                 gateway.DeleteCustomProfile(ProfileConstants.Custom1Profile);
                 Assert.True(changes > 0);
                 Assert.DoesNotContain(gateway.GetProfiles(), p => p.Id == ProfileConstants.Custom1Profile);
+                Assert.True(gateway.IsProfileDirty);
+                Assert.Equal(Curve(20, 1), gateway.GetGraphicEqualizer());
             }
         }
 

@@ -738,7 +738,6 @@ namespace Fentetia.Interop
 
         public void DeleteCustomProfile(int profileId)
         {
-            this.asl.RevertActiveProfile();
             this.SetCustomProfileName(profileId, null);
             this.RaiseShieldedEvent(customProfilesChanged);
         }
