@@ -893,8 +893,9 @@ namespace Fentetia.Interop
             if (this.fentetiaApiCallback == null)
             {
                 Trace.WriteLine("Registering for Fentetia Change Notifications.");
-                this.fentetiaApiCallback = new FentetiaApiCallback(this);
-                asl.RegisterChangeNotifications(this.fentetiaApiCallback);
+                var callback = new FentetiaApiCallback(this);
+                asl.RegisterChangeNotifications(callback);
+                this.fentetiaApiCallback = callback;
             }
         }
 
