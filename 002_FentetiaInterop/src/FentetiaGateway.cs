@@ -455,7 +455,7 @@ namespace Fentetia.Interop
             set
             {
                 this.asl.SetTechnologyControl(DS1APITechnology.DS1_T_VOLUMELEVELER, (uint)(value ? 1 : 0));
-                this.RaiseShieldedEvent(this.profileDirtyStateChanged, new ProfileDirtyStateChangedEventArgs(value));
+                this.RaiseShieldedEvent(this.profileDirtyStateChanged, new ProfileDirtyStateChangedEventArgs(true));
             }
         }
 
@@ -494,7 +494,7 @@ namespace Fentetia.Interop
             set
             {
                 this.asl.SetTechnologyControl(DS1APITechnology.DS1_T_SPEAKERVIRTUALIZER, (uint)(value ? 1 : 0));
-                this.RaiseShieldedEvent(this.profileDirtyStateChanged, new ProfileDirtyStateChangedEventArgs(value));
+                this.RaiseShieldedEvent(this.profileDirtyStateChanged, new ProfileDirtyStateChangedEventArgs(true));
             }
         }
 
@@ -529,7 +529,7 @@ namespace Fentetia.Interop
             set
             {
                 this.asl.SetTechnologyControl(DS1APITechnology.DS1_T_HEADPHONEVIRTUALIZER, (uint)(value ? 1 : 0));
-                this.RaiseShieldedEvent(this.profileDirtyStateChanged, new ProfileDirtyStateChangedEventArgs(value));
+                this.RaiseShieldedEvent(this.profileDirtyStateChanged, new ProfileDirtyStateChangedEventArgs(true));
             }
         }
 
@@ -565,7 +565,7 @@ namespace Fentetia.Interop
             set
             {
                 this.asl.SetTechnologyControl(DS1APITechnology.DS1_T_DIALOGENHANCER, (uint)(value ? 1 : 0));
-                this.RaiseShieldedEvent(this.profileDirtyStateChanged, new ProfileDirtyStateChangedEventArgs(value));
+                this.RaiseShieldedEvent(this.profileDirtyStateChanged, new ProfileDirtyStateChangedEventArgs(true));
             }
         }
 
@@ -606,7 +606,7 @@ namespace Fentetia.Interop
             set
             {
                 this.asl.SetTechnologyControl(DS1APITechnology.DS1_T_INTELLIGENTEQUALIZER, (uint)(value ? 1 : 0));
-                this.RaiseShieldedEvent(this.profileDirtyStateChanged, new ProfileDirtyStateChangedEventArgs(value));
+                this.RaiseShieldedEvent(this.profileDirtyStateChanged, new ProfileDirtyStateChangedEventArgs(true));
             }
         }
         public bool IsGraphicEqualizerEnabled
@@ -632,7 +632,7 @@ namespace Fentetia.Interop
                                       MasterEnables.SpeakersVirtualizer))
                 {
                     this.asl.SetTechnologyControl(DS1APITechnology.DS1_T_INTELLIGENTEQUALIZER, (uint)(value ? 1 : 0));
-                    this.RaiseShieldedEvent(profileDirtyStateChanged, new ProfileDirtyStateChangedEventArgs(value));
+                    this.RaiseShieldedEvent(profileDirtyStateChanged, new ProfileDirtyStateChangedEventArgs(true));
                 }
             }
         }
