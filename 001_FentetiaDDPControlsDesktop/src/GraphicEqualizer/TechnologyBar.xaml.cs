@@ -136,8 +136,8 @@ namespace Fentetia.DDP.Controls_Desktop.GraphicEqualizer
             double side = (ActualWidth - sliderHeight)/2.0;
             EqTrack.Margin = new Thickness(side / 2.0, 0, side / 2.0, 0);
             // The bottom margin centres the circle on the middle of the one-mark equalizer segment
-            // at value 0.
-            EqCircle.Margin = new Thickness(side, 0, side, ValueToHeight(0.0) + EqualizerBarGraph.Height/2 - sliderHeight/2);
+            // at the current value.
+            EqCircle.Margin = new Thickness(side, 0, side, ValueToHeight(equalizationValue) + EqualizerBarGraph.Height/2 - sliderHeight/2);
             EqCircle.Height = ActualWidth*0.8;
         }
 
