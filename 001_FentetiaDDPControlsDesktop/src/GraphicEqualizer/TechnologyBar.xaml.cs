@@ -68,11 +68,13 @@ namespace Fentetia.DDP.Controls_Desktop.GraphicEqualizer
         }
 
         /// <summary>
-        /// Rewinds the fall storyboard to its start once the bar has reached 0.
+        /// Rewinds the fall storyboard to its start once the bar has reached 0, and hides the bar
+        /// if it is still off.
         /// </summary>
         private void FallAnimationCompleted(object sender, EventArgs e)
         {
             FallAnimation.Seek(TimeSpan.Zero);
+            if (!isOn) Visibility = Visibility.Hidden;
         }
 
         /// <summary>
@@ -251,9 +253,9 @@ namespace Fentetia.DDP.Controls_Desktop.GraphicEqualizer
         public Action<double> EqualizationValueChanger { get; set; }
 
         /// <summary>
-        /// Turning off starts the fall from the current value, and then hides the control while
-        /// keeping its layout space. Turning on resyncs the circle and restores the edit layer
-        /// opacity for the current mode.
+        /// Turning off starts the fall from the current value; once it ends, the control is hidden
+        /// while keeping its layout space. Turning on resyncs the circle and restores the edit
+        /// layer opacity for the current mode.
         /// </summary>
         internal void TurnOnOff(bool p)
         {
@@ -263,7 +265,6 @@ namespace Fentetia.DDP.Controls_Desktop.GraphicEqualizer
             {
                 FallAnimationHelper.DoubleProperty = technologyBarValue;
                 FallAnimation.Begin();
-                Visibility = Visibility.Hidden;
                 return;
             }
             Visibility = Visibility.Visible;
