@@ -125,8 +125,8 @@ namespace Fentetia.DDP.Controls_Desktop.GraphicEqualizer
         }
 
         /// <summary>
-        /// Shows the ticks whose row index is above 48 - value. Value 10 shows rows 39 to 47. Ticks
-        /// are created on first use.
+        /// Shows the ticks whose row index is at least 48 - value. Value 10 shows rows 38 to 47.
+        /// Ticks are created on first use.
         /// </summary>
         private void SetVisualizationValueOnTicks(int value)
         {
@@ -134,7 +134,7 @@ namespace Fentetia.DDP.Controls_Desktop.GraphicEqualizer
 
             for (int i = 0; i < 48; i++)
             {
-                ticks[i].Visibility = (48 - value < i && isOn)
+                ticks[i].Visibility = (48 - value <= i && isOn)
                                           ? ((i < YellowMark) ? Visibility.Visible : ((i < RedMark) ? Visibility.Visible : Visibility.Visible))
                                           : Visibility.Collapsed;
             }
