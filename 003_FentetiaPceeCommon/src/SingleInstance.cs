@@ -156,6 +156,7 @@ namespace Fentetia.Pcee.Common
         {
             // Any failure while reading disposes the server, which ends listening for the rest of
             // this process.
+            string[] received = null;
             try
             {
                 if (pipeServer != null)
@@ -177,20 +178,21 @@ namespace Fentetia.Pcee.Common
                     // Re-arm only after the Disconnect above, because the single server instance
                     // must be free before the next launch can connect.
                     ListenForArguments();
-
-                    // The event is raised after re-arming, so a slow handler does not hold up the
-                    // next launch.
-                    EventHandler<ReceiveArgumentsCompletedEventArgs> completed = ReceiveArgumentsCompleted;
-                    if (completed != null)
-                    {
-                        completed(this, new ReceiveArgumentsCompletedEventArgs(arguments));
-                    }
+                    received = arguments;
                 }
             }
             catch
             {
                 // Stream was disposed or is otherwise dead.
                 Dispose();
+            }
+
+            // The event is raised after re-arming, so a slow handler does not hold up the next
+            // launch, and outside the try, so a throwing handler does not close the pipe.
+            EventHandler<ReceiveArgumentsCompletedEventArgs> completed = ReceiveArgumentsCompleted;
+            if (received != null && completed != null)
+            {
+                completed(this, new ReceiveArgumentsCompletedEventArgs(received));
             }
         }
     }
